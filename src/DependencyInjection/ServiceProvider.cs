@@ -1,0 +1,94 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Castle.Windsor;
+using Extreme.SPFramework.Cache;
+using Castle.Windsor.Configuration.Interpreters;
+using Castle.Core.Resource;
+
+namespace Extreme.SPFramework.DependencyInjection
+{
+    public sealed class ServiceProvider
+    {
+        internal const decimal FrameworkVersion = 2m;
+
+        static readonly IWindsorContainer Container = null;
+
+        /// <summary>
+        /// Runs once per AppDomain; any assembly loaded after this point is never scanned.
+        /// </summary>
+        static ServiceProvider()
+        {
+            // Components from the "castle" config section are registered first, so adding the same
+            // key again below fails in the container.
+            Container = new WindsorContainer(new XmlInterpreter(new ConfigResource("castle")));
+
+            // The default cache is registered before scanning, so a scanned type that adds an
+            // ICache is an extra registration and does not replace it.
+            AddComponent(typeof(SimpleCache), typeof(ICache), LifestyleType.Singleton);
+
+            List<Assembly> assemb = new List<Assembly>(AppDomain.CurrentDomain.GetAssemblies());
+            foreach (Assembly tAssemb in assemb)
+            {
+                // Only assemblies marked with ServiceContainer for framework version 2 are
+                // scanned.
+                if (tAssemb.GetCustomAttributes(false).Count(item => item as ServiceContainer != null && ((ServiceContainer)item).FrameworkVersion == FrameworkVersion) == 0)
+                {
+                    continue;
+                }
+                foreach (Type type in tAssemb.GetTypes())
+                {
+                    var cl = type.GetCustomAttributes(false).Where(item => item as ServiceAttribute != null).ToList();
+                    // A single Service attribute with no interface registers the type under every
+                    // interface it implements.
+                    if (cl.Count == 1 && ((ServiceAttribute)cl[0]).Interface == null)
+                    {
+                        var interfaces = type.GetInterfaces().ToList();
+                        foreach (Type interf in interfaces)
+                        {
+                            AddComponent(type, interf, ((ServiceAttribute)cl[0]).Lifestyle);
+                        }
+                    }
+                    else
+                    {
+                        foreach (var item in cl)
+                        {
+                            var service = ((ServiceAttribute)item);
+                            // When there are several attributes, any one without an interface is
+                            // ignored.
+                            if (service.Interface != null)
+                                AddComponent(type, service.Interface, service.Lifestyle);
+                        }
+                    }
+                }
+            }
+        }
+
+        public static T GetInstance<T>()
+        {
+            return Container.Resolve<T>();
+        }
+
+        public static List<T> GetAllInstances<T>()
+        {
+            return Container.ResolveAll<T>().ToList();
+        }
+
+        private static void AddComponent(Type type, Type interfaceType, LifestyleType? lifestyle)
+        {
+            // The key joins the type and interface names, e.g. "A.SimpleCache"+"A.ICache"; each
+            // pair can be registered only once.
+            var key = type.FullName + interfaceType.FullName;
+            if (lifestyle == null)
+            {
+                Container.AddComponent(key, interfaceType, type);
+            }
+            else
+            {
+                // The cast relies on each value of this enum matching the Castle enum by number.
+                Container.AddComponentLifeStyle(key, interfaceType, type, (Castle.Core.LifestyleType)lifestyle.Value);
+            }
+        }
+    }
+}
