@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Castle.MicroKernel.Registration;
 using Castle.Windsor;
 using Extreme.SPFramework.Cache;
 using Castle.Windsor.Configuration.Interpreters;
@@ -82,12 +83,12 @@ namespace Extreme.SPFramework.DependencyInjection
             var key = type.FullName + interfaceType.FullName;
             if (lifestyle == null)
             {
-                Container.AddComponent(key, interfaceType, type);
+                Container.Register(Component.For(interfaceType).ImplementedBy(type).Named(key));
             }
             else
             {
                 // The cast relies on each value of this enum matching the Castle enum by number.
-                Container.AddComponentLifeStyle(key, interfaceType, type, (Castle.Core.LifestyleType)lifestyle.Value);
+                Container.Register(Component.For(interfaceType).ImplementedBy(type).Named(key).LifeStyle.Is((Castle.Core.LifestyleType)lifestyle.Value));
             }
         }
     }
