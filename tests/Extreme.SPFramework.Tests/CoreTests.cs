@@ -21,6 +21,7 @@ namespace Extreme.SPFramework.Tests
         [Fact]
         public void PropertyNameForGivesThePropertyPathAndRejectsMethodCalls()
         {
+            Assert.Equal("Home", PropertyName.For<CoreTests>(x => x.Home));
             Assert.Equal("Age", PropertyName.For<CoreTests>(x => x.Age));
             Assert.Equal("Home.City", PropertyName.For<CoreTests>(x => x.Home.City));
             Assert.Equal("Home.City", PropertyName.For(() => Home.City));
