@@ -50,9 +50,13 @@ namespace Extreme.SPFramework.DomainModel
                 // nothing.
                 disposed = true;
 
-                // The web is released before the site it belongs to.
-                web.Dispose();
-                site.Dispose();
+                // The web is released before the site it belongs to; the finalizer leaves both
+                // to their own finalizers.
+                if (disposing)
+                {
+                    web.Dispose();
+                    site.Dispose();
+                }
             }
         }
     }

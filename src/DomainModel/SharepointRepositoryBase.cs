@@ -117,7 +117,7 @@ namespace Extreme.SPFramework.DomainModel
                         UpdateCalculatedFields (list);
                         SPListItem item = list.GetItemByUniqueId (newItem.UniqueId);
 
-                        MapToEntity (newItem, entity);
+                        MapToEntity (item, entity);
                     }
                     else
                     {
@@ -129,7 +129,7 @@ namespace Extreme.SPFramework.DomainModel
                         UpdateCalculatedFields (list);
                         SPListItem item = list.GetItemByUniqueId (entity.UniqueId.Value);
 
-                        MapToEntity (existedItem, entity);
+                        MapToEntity (item, entity);
                     }
                 }
             }
@@ -497,7 +497,7 @@ namespace Extreme.SPFramework.DomainModel
                 }
                 catch (ArgumentException ex)
                 {
-                    throw new ArgumentException (string.Format ("Element with id  {0} not found in the {1} list", elem.LookupId, item.ParentList.Title), sourceList.Title, ex);
+                    throw new ArgumentException (string.Format ("Element with id  {0} not found in the {1} list", elem.LookupId, sourceList.Title), sourceList.Title, ex);
                 }
             }
 
@@ -516,7 +516,7 @@ namespace Extreme.SPFramework.DomainModel
             }
             catch (ArgumentException ex)
             {
-                throw new ArgumentException(string.Format("Element with id  {0} not found in the {1} list", input.LookupId, item.ParentList.Title), sourceList.Title, ex);
+                throw new ArgumentException(string.Format("Element with id  {0} not found in the {1} list", input.LookupId, sourceList.Title), sourceList.Title, ex);
             }
         }
 
@@ -634,7 +634,7 @@ namespace Extreme.SPFramework.DomainModel
 
                     foreach (string propertyName in mapping.PropertiesMapping.Keys)
                     {
-                        string columnName = mapping.PropertiesMapping[propertyName].ColumnName;
+                        string columnName = mapping.PropertiesMapping[propertyName].ColumnName.Split('.')[0];
                         result.Add(propertyName, fields[columnName].InternalName);
                     }
 

@@ -102,7 +102,7 @@ namespace Extreme.SPFramework.WebControls
                                 //nejdřiv se pokusíme najít sami sebe podle obou hodnot
                                 if (!string.IsNullOrEmpty(pi.Email) && pi.LoginName.ToLower() == loginName.ToLower())
                                 {
-                                    user = web.EnsureUser(loginName);
+                                    user = oWeb.EnsureUser(loginName);
                                     break;
                                 }
                             }
@@ -117,7 +117,7 @@ namespace Extreme.SPFramework.WebControls
                                     {
                                         // EnsureUser adds the user to the web if they are missing,
                                         // so reading this property can write to the site.
-                                        user = web.EnsureUser(pi.LoginName);
+                                        user = oWeb.EnsureUser(pi.LoginName);
                                         break;
                                     }
                                 }

@@ -116,6 +116,12 @@ namespace Extreme.SPFramework.Tests
         }
 
         [Fact]
+        public void InternalColumnNamesDropTheLookupSuffixAsValidationDoes()
+        {
+            Assert.Equal("Project", new TestRepository<ProjectTitleTask>().InternalColumnNames()["Project"]);
+        }
+
+        [Fact]
         public void InsideARequestNewItemsAreAuthoredByTheUser()
         {
             var repository = new TestRepository<ContextNote>();

@@ -26,6 +26,11 @@ namespace Extreme.SPFramework.Tests
         {
             return GetItemsByQuery(queryString);
         }
+
+        public Dictionary<string, string> InternalColumnNames()
+        {
+            return GetInternalColumnNamesByPropertyNames();
+        }
     }
 
     public class TestTask : EntityBase
@@ -60,6 +65,14 @@ namespace Extreme.SPFramework.Tests
     {
         public string Title { get; set; }
         public string Missing { get; set; }
+    }
+
+    /// <summary>
+    /// Mapped to a lookup column with a dotted suffix
+    /// </summary>
+    public class ProjectTitleTask : EntityBase
+    {
+        public string Project { get; set; }
     }
 
     public class UnmappedEntity : EntityBase
