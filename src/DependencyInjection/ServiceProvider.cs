@@ -14,7 +14,7 @@ namespace Extreme.SPFramework.DependencyInjection
     {
         internal const decimal FrameworkVersion = 2m;
 
-        static readonly IWindsorContainer Container = null;
+        static readonly IWindsorContainer Container;
 
         /// <summary>
         /// Runs once per AppDomain; any assembly loaded after this point is never scanned.
@@ -29,33 +29,30 @@ namespace Extreme.SPFramework.DependencyInjection
             // ICache is an extra registration and does not replace it.
             AddComponent(typeof(SimpleCache), typeof(ICache), LifestyleType.Singleton);
 
-            List<Assembly> assemb = new List<Assembly>(AppDomain.CurrentDomain.GetAssemblies());
-            foreach (Assembly tAssemb in assemb)
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
                 // Only assemblies marked with ServiceContainer for framework version 2 are
                 // scanned.
-                if (tAssemb.GetCustomAttributes(false).Count(item => item as ServiceContainer != null && ((ServiceContainer)item).FrameworkVersion == FrameworkVersion) == 0)
+                if (assembly.GetCustomAttributes(false).OfType<ServiceContainer>().Count(item => item.FrameworkVersion == FrameworkVersion) == 0)
                 {
                     continue;
                 }
-                foreach (Type type in tAssemb.GetTypes())
+                foreach (Type type in assembly.GetTypes())
                 {
-                    var cl = type.GetCustomAttributes(false).Where(item => item as ServiceAttribute != null).ToList();
+                    var services = type.GetCustomAttributes(false).OfType<ServiceAttribute>().ToList();
                     // A single Service attribute with no interface registers the type under every
                     // interface it implements.
-                    if (cl.Count == 1 && ((ServiceAttribute)cl[0]).Interface == null)
+                    if (services.Count == 1 && services[0].Interface == null)
                     {
-                        var interfaces = type.GetInterfaces().ToList();
-                        foreach (Type interf in interfaces)
+                        foreach (Type interfaceType in type.GetInterfaces())
                         {
-                            AddComponent(type, interf, ((ServiceAttribute)cl[0]).Lifestyle);
+                            AddComponent(type, interfaceType, services[0].Lifestyle);
                         }
                     }
                     else
                     {
-                        foreach (var item in cl)
+                        foreach (var service in services)
                         {
-                            var service = ((ServiceAttribute)item);
                             // When there are several attributes, any one without an interface is
                             // ignored.
                             if (service.Interface != null)
