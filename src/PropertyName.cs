@@ -15,8 +15,7 @@ namespace Extreme.SPFramework
         {
             // Works with boxed value-type properties because the Convert node is unwrapped in
             // GetMemberName.
-            Expression body = expression.Body;
-            return GetMemberName(body);
+            return GetMemberName(expression.Body);
         }
 
 
@@ -25,8 +24,7 @@ namespace Extreme.SPFramework
         /// </summary>
         public static string For(Expression<Func<object>> expression)
         {
-            Expression body = expression.Body;
-            return GetMemberName(body);
+            return GetMemberName(expression.Body);
         }
 
 

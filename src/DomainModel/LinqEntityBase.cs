@@ -23,7 +23,6 @@ namespace Extreme.SPFramework.DomainModel
             string[] eventNames = new[] { "PropertyChanging", "PropertyChanged" };
             foreach (string eventName in eventNames)
             {
-                EventInfo ev = GetType().GetEvent(eventName);
                 FieldInfo fi = GetType().GetField(eventName, BindingFlags.Instance | BindingFlags.NonPublic);
                 // Throws a null reference error if a subclass declares either event without a
                 // private backing field of the same name.

@@ -298,8 +298,6 @@ namespace Extreme.SPFramework.DomainModel
 
         protected void ValidateSharepointListNew ()
         {
-            SPSecurity.CodeToRunElevated elevator = null;
-
             if (isListValidated)
                 return;
 
@@ -308,8 +306,7 @@ namespace Extreme.SPFramework.DomainModel
                 if (isListValidated)
                     return;
 
-                if (elevator == null)
-                    elevator = () =>
+                SPSecurity.CodeToRunElevated elevator = () =>
                            {
                                using (var web = OpenMemoryLeakSafeWebSite())
                                {
