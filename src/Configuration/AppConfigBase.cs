@@ -57,11 +57,11 @@ namespace Extreme.SPFramework.Configuration
             var propertyMappings = new System.Collections.Generic.Dictionary<string, PropertyMapping>();
 
             // A property mapped twice throws because the dictionary keys must be unique.
-            foreach (XmlPropertyMappingConfiguration pr in entityMapping.PropertyMappings)
+            foreach (XmlPropertyMappingConfiguration propertyMapping in entityMapping.PropertyMappings)
             {
                 // Column and list names are URL-decoded, so the config may hold encoded names,
                 // e.g. "My%20Col" gives "My Col".
-                propertyMappings.Add(pr.PropertyName, new PropertyMapping(System.Web.HttpUtility.UrlDecode(pr.ColumnName), pr.ReadOnly));
+                propertyMappings.Add(propertyMapping.PropertyName, new PropertyMapping(System.Web.HttpUtility.UrlDecode(propertyMapping.ColumnName), propertyMapping.ReadOnly));
             }
 
             EntityMapping result;

@@ -36,7 +36,7 @@ namespace Extreme.SPFramework.WebControls
         {
             get
             {
-                return GetListOfPernsonInfo();
+                return GetListOfPersonInfo();
             }
         }
 
@@ -143,12 +143,12 @@ namespace Extreme.SPFramework.WebControls
         /// Unresolved or keyless entities are skipped, so the result can be shorter than
         /// ResolvedEntities.
         /// </summary>
-        private List<PersonInfo> GetListOfPernsonInfo()
+        private List<PersonInfo> GetListOfPersonInfo()
         {
             List<PersonInfo> foundPeople = new List<PersonInfo>();
 
             string loginName = string.Empty;
-            foreach (Microsoft.SharePoint.WebControls.PickerEntity entity in ResolvedEntities)
+            foreach (PickerEntity entity in ResolvedEntities)
             {
                 if (entity.IsResolved)
                 {
